@@ -209,6 +209,7 @@ public class md_XClipClean_Commands
         }
         catch (Exception ex)
         {
+            Commons1.ThisEditor().WriteMessage(StringTable.GetString12() + ex.Message);
         }
 
         returnValue = new TypedValue((int)LispDataType.Nil);
