@@ -17,7 +17,7 @@ public static class Host
     static Assembly plugin;
 
     /// <summary>
-    /// Opens a drawing: a block of lines and a polyline referenced once XClipped and once plainly, a
+    /// Opens a drawing: a block of lines and polylines referenced once XClipped and once plainly, a
     /// reference to an xref, and the closed clip polyline of the XClipped one.
     /// </summary>
     public static (ObjectId Clipped, ObjectId Plain, ObjectId Xref, ObjectId Clip) OpenDrawing()
@@ -32,6 +32,9 @@ public static class Host
             block.AppendEntity(new Line(new Point3d(5, 5, 0), new Point3d(15, 5, 0)));
             block.AppendEntity(Pline(false, 1, -1, 2, 1, 3, -1, 4, 1, 5, -1));
             block.AppendEntity(new Line(new Point3d(1, 8, 0), new Point3d(9, 8, 0)));
+            var halfCircle = Pline(false, 8, 7.5);
+            halfCircle.AddVertexAt(0, new Point2d(8, 2.5), 1, 0, 0);
+            block.AppendEntity(halfCircle);
             block.AppendEntity(new Line(new Point3d(20, 20, 0), new Point3d(30, 20, 0)));
             var xref = new BlockTableRecord { Name = "SITE", PathName = "site.dwg" };
             blockTable.Add(xref);

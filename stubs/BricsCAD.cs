@@ -179,16 +179,25 @@ namespace Teigha.DatabaseServices
     public sealed class Polyline : Curve
     {
         readonly List<Point3d> vertices = new List<Point3d>();
+        readonly List<double> bulges = new List<double>();
         public bool Closed { get; set; }
         public int NumberOfVertices => vertices.Count;
         public Point3d GetPoint3dAt(int index) => vertices[index];
-        public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) => vertices.Insert(index, new Point3d(pt.X, pt.Y, 0));
+        public double GetBulgeAt(int index) => bulges[index];
+
+        public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
+        {
+            vertices.Insert(index, new Point3d(pt.X, pt.Y, 0));
+            bulges.Insert(index, bulge);
+        }
+
         internal override IEnumerable<Point3d> Points => vertices;
 
         internal override Entity MovedBy(Point3d offset)
         {
             var moved = new Polyline { Closed = Closed, Layer = Layer };
             moved.vertices.AddRange(vertices.Select(v => v.Add(offset)));
+            moved.bulges.AddRange(bulges);
             return moved;
         }
     }

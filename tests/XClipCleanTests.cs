@@ -69,7 +69,8 @@ public class XClipCleanTests
         Assert.True(Clean(ClipVertices(), false));
 
         Assert.DoesNotContain(Host.ModelSpace(), e => e.Id == drawing.Clipped);
-        Assert.Equal(new[] { "Line 105,5 110,5", "Polyline 101.5,0 102,1 102.5,0", "Polyline 103.5,0 104,1 104.5,0", "Line 101,8 109,8" },
+        Assert.Equal(new[] { "Line 105,5 110,5", "Polyline 101.5,0 102,1 102.5,0", "Polyline 103.5,0 104,1 104.5,0", "Line 101,8 109,8",
+                "Polyline 108,2.5 (0.236) 110,3.5", "Polyline 110,6.5 (0.236) 108,7.5" },
             Host.ModelSpace().Skip(3).Select(Describe));
         Assert.DoesNotContain("COPYBASE", commandLine.ToString());
     }
@@ -78,7 +79,7 @@ public class XClipCleanTests
     public void CopyToClipboardSendsCopyBaseAtTheBasePoint()
     {
         Assert.True(Clean(ClipVertices(), true));
-        Assert.Matches(@"Command: _\.COPYBASE \(100,0,0\)( \(\d+\)){4} $", commandLine.ToString());
+        Assert.Matches(@"Command: _\.COPYBASE \(100,0,0\)( \(\d+\)){6} $", commandLine.ToString());
     }
 
     // What XClipClean does behind its licence gate.
@@ -108,8 +109,10 @@ public class XClipCleanTests
 
     static string Describe(Entity entity)
     {
+        var pline = entity as Polyline;
         var points = entity is Line line ? new[] { line.StartPoint, line.EndPoint }
-            : Enumerable.Range(0, ((Polyline)entity).NumberOfVertices).Select(((Polyline)entity).GetPoint3dAt);
-        return entity.GetType().Name + string.Concat(points.Select(p => FormattableString.Invariant($" {p.X:0.###},{p.Y:0.###}")));
+            : Enumerable.Range(0, pline.NumberOfVertices).Select(pline.GetPoint3dAt);
+        return entity.GetType().Name + string.Concat(points.Select((p, i) => FormattableString.Invariant(
+            $" {p.X:0.###},{p.Y:0.###}{((pline?.GetBulgeAt(i) ?? 0) != 0 ? $" ({pline.GetBulgeAt(i):0.###})" : "")}")));
     }
 }
