@@ -77,7 +77,7 @@ namespace Teigha.DatabaseServices
         public override string ToString() => "(" + Object?.Handle + ")";
     }
 
-    public abstract class DBObject
+    public abstract class DBObject : IDisposable
     {
         static long lastHandle;
         internal readonly long Handle = ++lastHandle;
@@ -98,6 +98,7 @@ namespace Teigha.DatabaseServices
         }
 
         internal ObjectId Register() => Id = new ObjectId(this);
+        public void Dispose() { }
     }
 
     public sealed class DBObjectCollection : Collection<DBObject> { }
