@@ -1,7 +1,7 @@
 // Stand-in for the BricsCAD .NET API (BrxMgd.dll, TD_Mgd.dll). BricsCAD, the CAD host, can't be had here, so
 // this holds only the members that the plug-in, its example and its tests call. It is not BricsCAD: extents
-// leave out arcs' bulges, a block reference is placed by its Position alone, and a transaction keeps its changes whether or
-// not it is committed.
+// leave out arcs' bulges, a block reference is placed by its Position alone, and a transaction keeps its
+// changes whether or not it is committed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
