@@ -161,13 +161,11 @@ public class md_XClipClean_Commands
     [LispFunction("l+XClipClean")]
     public static object lspXClipClean(ResultBuffer args=null)
     {
-        object returnValue;
         if(!ValidCadVersion(25))
         {
             MessageBox.Show(StringTable.GetString14(),
                     StringTable.GetString15(), MessageBoxButtons.OK, MessageBoxIcon.Information);
-            returnValue = false; // Return Nil
-            return returnValue;
+            return false; // Return Nil
         }
         
         int k = 0;
@@ -198,8 +196,7 @@ public class md_XClipClean_Commands
                         {
                             // Commit the transaction
                             mDwg.Transaction.Commit();
-                            returnValue = new TypedValue((int)LispDataType.T_atom);
-                            return returnValue;
+                            return new TypedValue((int)LispDataType.T_atom);
                         }
                         else break;
                     }
@@ -212,8 +209,7 @@ public class md_XClipClean_Commands
             Commons1.ThisEditor().WriteMessage(StringTable.GetString12() + ex.Message);
         }
 
-        returnValue = new TypedValue((int)LispDataType.Nil);
-        return returnValue;
+        return new TypedValue((int)LispDataType.Nil);
     }
 
     /// <summary>
@@ -226,8 +222,6 @@ public class md_XClipClean_Commands
     [LispFunction("l+IsXClipBlock")]
     public static object lspIsXClipBlock(ResultBuffer args=null)
     {
-        object returnValue;
-
         foreach (var tv in args?.AsArray() ?? new TypedValue[0])
         {
             if (tv.TypeCode == (short)LispDataType.ObjectId)
@@ -242,8 +236,7 @@ public class md_XClipClean_Commands
                         ptID = (ObjectId)tv.Value;
                         if (IsXClipBlock((BlockReference)mDwg.Transaction.GetObject(ptID, OpenMode.ForRead), mDwg))
                         {
-                            returnValue = new TypedValue((int)LispDataType.T_atom);
-                            return returnValue;
+                            return new TypedValue((int)LispDataType.T_atom);
                         }
                     }
                 }
@@ -255,8 +248,7 @@ public class md_XClipClean_Commands
             }
         }
 
-        returnValue = new TypedValue((int)LispDataType.Nil);
-        return returnValue;
+        return new TypedValue((int)LispDataType.Nil);
     }
 
     /// <summary>
