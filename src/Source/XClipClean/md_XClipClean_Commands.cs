@@ -135,11 +135,11 @@ public class md_XClipClean_Commands
         bool result = false;
         var x = Application.GetSystemVariable("ACADVER");
         double d;
-        if ((x != null))
+        if (x != null)
         {
             if (double.TryParse(x.ToString().Substring(0, 4), out d))
             {
-                if ((d <= maxversion))
+                if (d <= maxversion)
                 {
                     result = true;
                 }
@@ -192,7 +192,7 @@ public class md_XClipClean_Commands
                     else
                     {
                         copyToClipboard = tv.TypeCode == (short)LispDataType.T_atom;
-                        if (XClipClean(bRef, pline) == true)
+                        if (XClipClean(bRef, pline))
                         {
                             // Commit the transaction
                             mDwg.Transaction.Commit();
