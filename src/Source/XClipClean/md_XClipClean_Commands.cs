@@ -171,7 +171,7 @@ public class md_XClipClean_Commands
         int k = 0;
         JTBW_AutoCAD.AcadDrawing mDwg = new JTBW_AutoCAD.AcadDrawing(Commons1.ThisDatabase(), Commons1.NewTrans(null));
         BlockReference bRef = null;
-        ObjectId ptID;
+        ObjectId entityId;
         Polyline pline = null;
 
         try
@@ -182,12 +182,12 @@ public class md_XClipClean_Commands
                 {
                     if (k <= 1)
                     {
-                        ptID = (ObjectId)tv.Value;
+                        entityId = (ObjectId)tv.Value;
 
                         if (bRef is null)
-                            bRef = (BlockReference)mDwg.Transaction.GetObject(ptID, OpenMode.ForRead);
+                            bRef = (BlockReference)mDwg.Transaction.GetObject(entityId, OpenMode.ForRead);
                         else
-                            pline = (Polyline)mDwg.Transaction.GetObject(ptID, OpenMode.ForRead);
+                            pline = (Polyline)mDwg.Transaction.GetObject(entityId, OpenMode.ForRead);
                     }
                     else
                     {
@@ -226,15 +226,15 @@ public class md_XClipClean_Commands
         {
             if (tv.TypeCode == (short)LispDataType.ObjectId)
             {
-                ObjectId ptID;
+                ObjectId entityId;
                 JTBW_AutoCAD.AcadDrawing mDwg = new JTBW_AutoCAD.AcadDrawing(Commons1.ThisDatabase(), Commons1.NewTrans(null));
 
                 try
                 {
                     using (var transaction = mDwg.Transaction)
                     {
-                        ptID = (ObjectId)tv.Value;
-                        if (IsXClipBlock((BlockReference)mDwg.Transaction.GetObject(ptID, OpenMode.ForRead), mDwg))
+                        entityId = (ObjectId)tv.Value;
+                        if (IsXClipBlock((BlockReference)mDwg.Transaction.GetObject(entityId, OpenMode.ForRead), mDwg))
                         {
                             return new TypedValue((int)LispDataType.T_atom);
                         }
@@ -273,8 +273,8 @@ public class md_XClipClean_Commands
         {
             if (BlockRef.ExtensionDictionary != ObjectId.Null)
             {
-                DBDictionary tempDictionary = (DBDictionary)mDwg.Transaction.GetObject(BlockRef.ExtensionDictionary, OpenMode.ForRead);
-                DBDictionary myDictionary = (DBDictionary)mDwg.Transaction.GetObject(tempDictionary.GetAt(StringTable.GetString17()), OpenMode.ForRead);
+                DBDictionary extensionDictionary = (DBDictionary)mDwg.Transaction.GetObject(BlockRef.ExtensionDictionary, OpenMode.ForRead);
+                DBDictionary myDictionary = (DBDictionary)mDwg.Transaction.GetObject(extensionDictionary.GetAt(StringTable.GetString17()), OpenMode.ForRead);
                 foreach (var item in myDictionary)
                 {
                     if (item.Key == StringTable.GetString18())
